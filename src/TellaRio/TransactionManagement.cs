@@ -68,6 +68,7 @@ namespace TellaRio
             string tipperrmission, string tipPercent, string Merchantname, string merchantmobilenumber, string merchantbusinessname, string merinstid, string merchaddress, string merchcity,
             string merchstate, string merchpin, string mercategory, string dealerid, string dealersubid, string dealername, string imei, string longitude, string latitude, string mobileid)
         {
+            objResponse = new TransactionResponse();
             string requesttype = "1004"; string transactiontype = "sale";
             imei = "111111111111111"; longitude = "122.084095"; latitude = "37.422005"; mobileid = "2222222222222222222222";
             Merchantname = "businessMerchant"; merchantmobilenumber = "1234567890"; merchantbusinessname = "business"; tipperrmission = "N"; tipPercent = "4";
@@ -168,6 +169,7 @@ namespace TellaRio
 
         public TransactionResponse HistoryTransaction(string mid, string tid, string activationCode, string fromdate, string todate, string pageoffset, string txnrefnum, string transType, string cardNumber, string transStatus, string origtxnid)
         {
+            objResponse = new TransactionResponse();
 
             string requesttype = "1003";
             string CustomerName = "", CustId = "", AuthCode = "", TransactionAmount = "", TransClass = ""
@@ -322,10 +324,12 @@ namespace TellaRio
 
         public TransactionResponse NotificationTransaction(string mid, string tid, string activationCode, string destination, string imei, string txnnum)
         {
+            objResponse = new TransactionResponse();
             string requesttype = "1007";
 
             imei = "111111111111111";
             requestData = "requestType=" + requesttype + "&destination=" + destination + "&imei=" + imei + "&rrn=" + txnnum;
+            utility.LogTrace("Notification", requesttype, "Request : " + requestData);
             encryptedData = utility.EnCrypt(requestData, activationCode);
             responseData = Transaction(encryptedData, mid, tid, "0.00", requesttype, port);
 
@@ -381,6 +385,7 @@ namespace TellaRio
         public TransactionResponse RefundTransaction(string mid, string tid, string amount, string txnrefnum, string imei, string issuerefund, string username, string activationCode,
             string mobileId, string dealerID, string dealersubID)
         {
+            objResponse = new TransactionResponse();
             string requesttype = "1002";
 
             imei = "111111111111111"; mobileId = "2222222222222222222222"; dealerID = "<DEALER_ID>"; dealersubID = "<DEALER_SUB_ID>"; issuerefund = "y";
@@ -450,6 +455,7 @@ namespace TellaRio
             string transactiontype, string totalamt, string ChannelName, string mobileid, string merchantinstid, string merchantaddress, string merchcity, string merchstate, string merchpin,
             string mercategory, string invoiceno, string origtxnid, string dealerid, string dealersubid, string dealername)
         {
+            objResponse = new TransactionResponse();
             string requesttype = "1001";
             imei = "111111111111111";
             longitude = "122.084095";
@@ -537,6 +543,7 @@ namespace TellaRio
         public TransactionResponse MapDeviceTransaction(string mid, string tid, string activationCode, string deviceid, string manufacturer, string deviceStatus, string linkdate, string dlinkdate
           , string superMID, string username, string businesslegalname)
         {
+            objResponse = new TransactionResponse();
             DateTime today = DateTime.Today;
             DateTime hundredYears = today.AddYears(50);
             string requesttype = "1008";
@@ -596,6 +603,7 @@ namespace TellaRio
         {
             int i = 0;
             PlugNPlay pNp = new PlugNPlay();
+            responseData = "";
             pNp.getDongleId();
             JioMoneyWinSDK.PlugNPlay.getInstance().onResponse(this);
             while (responseData == "")
