@@ -19,6 +19,8 @@ namespace TellaRio.Tests
                 table.Rows.Cast<DataRow>().Select(row => row["Key"] + "=" + row["Value"]));
 
             Assert.Empty(utility.JsonToTable("{\"a\":\"1\",\"a\":\"2\"}").Rows);
+            Assert.Equal(new[] { "StatusCode=0", "message=Approved", "list=x y" },
+                utility.JsonToTable("{\"StatusCode\": \"0\",\r\n \"rows\": [{\"message\" : \"Approved\", \"inner\": [{\"obj\": {\"list\": [ \"x\", \"y\" ]}}]}]}").Rows.Cast<DataRow>().Select(row => row["Key"] + "=" + row["Value"]));
         }
 
         [Fact]
@@ -44,7 +46,7 @@ namespace TellaRio.Tests
                 File.Delete(status);
                 File.Delete("Trace.log");
                 utility.updateCheck("M-1", "T 2");
-                Assert.Contains("\"MIDM1TIDT2", File.ReadAllText("AutoUpgrade.bat"));
+                Assert.Matches("^\"[^\"]*TellaRioUpdate\\.exe\" MIDM1 TIDT2 && \"[^\"]+\"$", File.ReadAllText("AutoUpgrade.bat"));
                 Assert.Contains("Error No : 100 Source : JIO Money", File.ReadAllText("Trace.log"));
             }
             finally

@@ -307,7 +307,7 @@ namespace TellaRio
                             Transid = Transid,
                             CardNumber = TransCardNumber
                         });
-                        TransCardNumber = "";
+                        CustomerName = CustId = AuthCode = TransactionAmount = TransClass = Status = InvoiceNumber = IssuerInstitution = Date = CardType = MasBatchId = Time = RrefNo = TransType = PrimaryKey = TransactionDisposition = Transid = TransCardNumber = "";
                     };
                 }
 

@@ -261,6 +261,12 @@ namespace TellaRio
                                 key = DecodeString(regex, sb.ToString());
                                 sb.Length = 0;
                                 continue;
+
+                            case ' ':
+                            case '\t':
+                            case '\r':
+                            case '\n':
+                                continue;
                         }
                     }
                 }
@@ -327,8 +333,8 @@ namespace TellaRio
             }
             MID = Regex.Replace(MID ?? "", "[^A-Za-z0-9]", "");
             TID = Regex.Replace(TID ?? "", "[^A-Za-z0-9]", "");
-            string batString = @"""" + Directory.GetDirectoryRoot(@"\TellaRioUpdate.exe") + @"""MID" + MID + "TID" + TID;
-            batString = batString + $@"&& ""{Directory.GetDirectoryRoot(@"\")}{myapp}";
+            string batString = @"""" + Directory.GetDirectoryRoot(@"\") + @"TellaRioUpdate.exe"" MID" + MID + " TID" + TID;
+            batString = batString + $@" && ""{Directory.GetDirectoryRoot(@"\")}{myapp}""";
             System.IO.File.WriteAllText(@"AutoUpgrade.bat", batString);
             Process.Start(@"AutoUpgrade.bat");
         }
