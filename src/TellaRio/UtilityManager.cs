@@ -17,7 +17,7 @@ namespace TellaRio
     {
         public string EnCrypt(string text, string token)
         {
-            ICryptoTransform iCryptoTransform = new RijndaelManaged
+            ICryptoTransform encryptor = new RijndaelManaged
             {
                 BlockSize = 128,
                 KeySize = 128,
@@ -26,18 +26,18 @@ namespace TellaRio
                 Key = Encoding.UTF8.GetBytes(token)
             }.CreateEncryptor();
             MemoryStream memoryStream = new MemoryStream();
-            CryptoStream cryptoStream = new CryptoStream(memoryStream, iCryptoTransform, CryptoStreamMode.Write);
+            CryptoStream cryptoStream = new CryptoStream(memoryStream, encryptor, CryptoStreamMode.Write);
             byte[] bytes = Encoding.UTF8.GetBytes(text);
             cryptoStream.Write(bytes, 0, bytes.Length);
             cryptoStream.FlushFinalBlock();
-            byte[] array = memoryStream.ToArray();
-            Console.WriteLine("byte :" + array[0]);
-            return Convert.ToBase64String(array);
+            byte[] cipherBytes = memoryStream.ToArray();
+            Console.WriteLine("byte :" + cipherBytes[0]);
+            return Convert.ToBase64String(cipherBytes);
         }
 
         public string Decrypt(string cryptText, string token)
         {
-            ICryptoTransform iCryptoTransform = new RijndaelManaged
+            ICryptoTransform decryptor = new RijndaelManaged
             {
                 BlockSize = 128,
                 KeySize = 128,
@@ -45,10 +45,10 @@ namespace TellaRio
                 Mode = CipherMode.ECB,
                 Key = Encoding.UTF8.GetBytes(token)
             }.CreateDecryptor();
-            byte[] array = Convert.FromBase64String(cryptText);
-            byte[] array2 = new byte[array.Length];
-            new CryptoStream(new MemoryStream(array), iCryptoTransform, CryptoStreamMode.Read).Read(array2, 0, array2.Length);
-            return Encoding.UTF8.GetString(array2);
+            byte[] cipherBytes = Convert.FromBase64String(cryptText);
+            byte[] plainBytes = new byte[cipherBytes.Length];
+            new CryptoStream(new MemoryStream(cipherBytes), decryptor, CryptoStreamMode.Read).Read(plainBytes, 0, plainBytes.Length);
+            return Encoding.UTF8.GetString(plainBytes);
         }
         public void LogTrace(string RequestName, string Requesttype, string data)
         {
@@ -104,16 +104,15 @@ namespace TellaRio
                                                         if (kvp5.Value.GetType().Name.Contains("List"))
                                                         {
                                                             string data = "";
-                                                            foreach (object kvp6 in (List<object>)kvp5.Value)
+                                                            foreach (object item in (List<object>)kvp5.Value)
                                                             {
                                                                 if (data == "")
                                                                 {
-                                                                    data = kvp6.ToString();
+                                                                    data = item.ToString();
                                                                 }
-                                                                else 
-                                                                if (data != "")
+                                                                else
                                                                 {
-                                                                    data = data + " " + kvp6;
+                                                                    data = data + " " + item;
                                                                 }
                                                             }
                                                             resultTable.Rows.Add(kvp5.Key, data);
@@ -292,7 +291,7 @@ namespace TellaRio
             string newActivationCode = "";
             if (!String.IsNullOrWhiteSpace(newToken))
             {
-                newActivationCode = (Decrypt((string)newToken, activationCode));
+                newActivationCode = Decrypt(newToken, activationCode);
             }
             newActivationCode = newActivationCode.Replace("\0", string.Empty);
             return newActivationCode;
@@ -300,23 +299,21 @@ namespace TellaRio
 
         public void updateCheck(string MID, string TID)
         {
-            string Appnm = AppDomain.CurrentDomain.FriendlyName;
+            string appName = AppDomain.CurrentDomain.FriendlyName;
             try
             {
-                string mid = MID;
-                string tid = TID;
-                string Appname = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + @"\JioMoney\Download\AutoUpgradestatus.exe";
-                if (System.IO.File.Exists(Appname))
+                string statusFile = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + @"\JioMoney\Download\AutoUpgradestatus.exe";
+                if (System.IO.File.Exists(statusFile))
                 {
-                    string[] lines = System.IO.File.ReadAllText(Appname).Split('|');
+                    string[] lines = System.IO.File.ReadAllText(statusFile).Split('|');
                     if ((DateTime.Now - Convert.ToDateTime(lines[2])).TotalHours > 10)
                     {
-                        runautoupgrade(Appnm, mid, tid);
+                        runautoupgrade(appName, MID, TID);
                     }
                 }
                 else
                 {
-                    runautoupgrade(Appnm, mid, tid);
+                    runautoupgrade(appName, MID, TID);
                 }
             }
             catch (Exception ex)
