@@ -12,7 +12,6 @@ namespace TellaRio
     public class TransactionManagement : IMPOS
     {
         Configuration config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
-        private string actCode;
         string responseData = "";
         string requestData = "";
         UtilityManager utility = new UtilityManager();
@@ -180,7 +179,7 @@ namespace TellaRio
 
             requestData = requestData + "&version="+version+"&originatedTransactionId=" + origtxnid;
 
-            utility.LogTrace("Transaction History","1003", "Request : " + requestData);
+            utility.LogTrace("Transaction History",requesttype, "Request : " + requestData);
             encryptedData = utility.EnCrypt(requestData, activationCode);
             responseData = Transaction(encryptedData, mid, tid, "0.00", requesttype, port);
             if (string.IsNullOrWhiteSpace(responseData))
@@ -308,7 +307,7 @@ namespace TellaRio
                             CardNumber = TransCardNumber
                         });
                         CustomerName = CustId = AuthCode = TransactionAmount = TransClass = Status = InvoiceNumber = IssuerInstitution = Date = CardType = MasBatchId = Time = RrefNo = TransType = PrimaryKey = TransactionDisposition = Transid = TransCardNumber = "";
-                    };
+                    }
                 }
 
                 objResponse.Request = requestData;
@@ -468,7 +467,6 @@ namespace TellaRio
                 "&merchantCategory=" + mercategory + "&invoiceNumber=" + invoiceno + "&originatedTransactionId=" + origtxnid + "&dealerId=" + dealerid + "&dealerSubId=" + dealersubid + "&dealerName=" + dealername;
 
             utility.LogTrace("Card Payment",requesttype, "Request : " + requestData);
-            actCode = activationCode;
             encryptedData = utility.EnCrypt(requestData, activationCode);
             responseData = Transaction(encryptedData, mid, tid, amount, requesttype, port);
             if (string.IsNullOrWhiteSpace(responseData))
@@ -534,7 +532,7 @@ namespace TellaRio
 
                 if (!String.IsNullOrWhiteSpace(objResponse.NewToken))
                 {
-                    objResponse.NewActivationCode = utility.gettoken(objResponse.NewToken, actCode);
+                    objResponse.NewActivationCode = utility.gettoken(objResponse.NewToken, activationCode);
                 }
             }
             return objResponse;
@@ -545,12 +543,12 @@ namespace TellaRio
         {
             objResponse = new TransactionResponse();
             DateTime today = DateTime.Today;
-            DateTime hundredYears = today.AddYears(50);
+            DateTime fiftyYears = today.AddYears(50);
             string requesttype = "1008";
 
             superMID = "<SUPER_MERCHANT_ID>"; username = "9999999999"; businesslegalname = "Business"; deviceStatus = "A";
             linkdate = today.ToString("dd-MM-yyyy");
-            dlinkdate = hundredYears.ToString("dd-MM-yyyy");
+            dlinkdate = fiftyYears.ToString("dd-MM-yyyy");
             requestData = "requestType=" + requesttype + "&mid=" + mid + "&deviceId=" + deviceid + "&manufacturer=" + manufacturer +
                 "&deviceStatus=" + deviceStatus + "&linkDate=" + linkdate + "&deLinkDate=" + dlinkdate + "&superMerchantId=" + superMID + "&userName=" + username + "&businessLegalName=" + businesslegalname + "&tid=" + tid;
 

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 
-using PrivoRa.POCO;
-
 namespace PrivoRa.POCO
 {
     /// <summary>
